@@ -27,7 +27,7 @@ namespace IPS_JSONRPC_C
 
             //Create a WebRequest to send the call
             WebRequest myWebRequest;
-            WebResponse myWebResponse;
+            WebResponse myWebResponse = null;
             JavaScriptSerializer jss = new JavaScriptSerializer();
 
             //IPS Verbindungsdaten
@@ -35,15 +35,15 @@ namespace IPS_JSONRPC_C
             string encodedUserCredentials = ipsUser + ":" + ipsPassword;
             encodedUserCredentials = Convert.ToBase64String(Encoding.Default.GetBytes(encodedUserCredentials));
 
-            //Create a new WebRequest Object to the desired URL.
-            myWebRequest = WebRequest.Create(credentialCache);
-            myWebRequest.Headers.Add("Authorization", "Basic " + encodedUserCredentials);
-            myWebRequest.Method = "POST";
-
-            string json = "{\"jsonrpc\":\"2.0\",\"method\":\"" + ipsMethod + "\",\"params\":[" + ipsParams + "],\"id\":\"null\"}";
-
             try
             {
+                //Create a new WebRequest Object to the desired URL.
+                myWebRequest = WebRequest.Create(credentialCache);
+                myWebRequest.Headers.Add("Authorization", "Basic " + encodedUserCredentials);
+                myWebRequest.Method = "POST";
+
+                string json = "{\"jsonrpc\":\"2.0\",\"method\":\"" + ipsMethod + "\",\"params\":[" + ipsParams + "],\"id\":\"null\"}";
+
                 StreamWriter streamWriter = new StreamWriter(myWebRequest.GetRequestStream());
                 streamWriter.Write(json);
                 streamWriter.Close();
@@ -66,6 +66,11 @@ namespace IPS_JSONRPC_C
                 return ipsRet.result;
             }
             catch (Exception error) {
+                //Antwort auch im Fehlerfall schließen
+                if (myWebResponse != null)
+                {
+                    myWebResponse.Close();
+                }
                 return "Fehler: " + error;
                 
             }
@@ -76,7 +81,7 @@ namespace IPS_JSONRPC_C
         {
             //Create a WebRequest to send the call
             WebRequest myWebRequest;
-            WebResponse myWebResponse;
+            WebResponse myWebResponse = null;
             JavaScriptSerializer jss = new JavaScriptSerializer();
 
             //IPS Verbindungsdaten
@@ -84,15 +89,15 @@ namespace IPS_JSONRPC_C
             string encodedUserCredentials = ipsUser + ":" + ipsPassword;
             encodedUserCredentials = Convert.ToBase64String(Encoding.Default.GetBytes(encodedUserCredentials));
 
-            //Create a new WebRequest Object to the desired URL.
-            myWebRequest = WebRequest.Create(credentialCache);
-            myWebRequest.Headers.Add("Authorization", "Basic " + encodedUserCredentials);
-            myWebRequest.Method = "POST";
-
-            string json = "{\"jsonrpc\":\"2.0\",\"method\":\"IPS_GetSnapshotChanges\",\"params\":[" + timeStamp + "],\"id\":\"null\"}";
-
             try
             {
+                //Create a new WebRequest Object to the desired URL.
+                myWebRequest = WebRequest.Create(credentialCache);
+                myWebRequest.Headers.Add("Authorization", "Basic " + encodedUserCredentials);
+                myWebRequest.Method = "POST";
+
+                string json = "{\"jsonrpc\":\"2.0\",\"method\":\"IPS_GetSnapshotChanges\",\"params\":[" + timeStamp + "],\"id\":\"null\"}";
+
                 StreamWriter streamWriter = new StreamWriter(myWebRequest.GetRequestStream());
                 streamWriter.Write(json);
                 streamWriter.Close();
@@ -131,6 +136,10 @@ namespace IPS_JSONRPC_C
             }
             catch
             {
+                if (myWebResponse != null)
+                {
+                    myWebResponse.Close();
+                }
                 msValidData = false;
                 return null;
             }

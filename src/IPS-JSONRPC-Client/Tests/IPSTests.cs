@@ -26,6 +26,7 @@ namespace Tests
                 Assert.Equal("an", Send("GetValue", "23456"));
                 Assert.StartsWith("Fehler:", Send("GetValue", "12345", "wrong"));
                 Assert.Null(Send("IPS_Unknown", ""));
+                Assert.StartsWith("Fehler:", ips.IPS_Request("", "user", "secret", "GetValue", "12345"));
             }
         }
 
@@ -54,6 +55,7 @@ namespace Tests
         public void MessageSinkWithoutServerReturnsNull()
         {
             Assert.Null(ips.IPS_MessageSink("127.0.0.1", "user", "secret"));
+            Assert.Null(ips.IPS_MessageSink("", "user", "secret"));
             Assert.False(ips.MsValidData);
         }
     }
