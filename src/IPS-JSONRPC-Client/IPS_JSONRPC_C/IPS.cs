@@ -31,14 +31,14 @@ namespace IPS_JSONRPC_C
             JavaScriptSerializer jss = new JavaScriptSerializer();
 
             //IPS Verbindungsdaten
-            string credentialCache = "http://" + ipsIP + ":3777/api/";
+            string apiUrl = "http://" + ipsIP + ":3777/api/";
             string encodedUserCredentials = ipsUser + ":" + ipsPassword;
             encodedUserCredentials = Convert.ToBase64String(Encoding.Default.GetBytes(encodedUserCredentials));
 
             try
             {
                 //Create a new WebRequest Object to the desired URL.
-                myWebRequest = WebRequest.Create(credentialCache);
+                myWebRequest = WebRequest.Create(apiUrl);
                 myWebRequest.Headers.Add("Authorization", "Basic " + encodedUserCredentials);
                 myWebRequest.Method = "POST";
 
@@ -85,14 +85,14 @@ namespace IPS_JSONRPC_C
             JavaScriptSerializer jss = new JavaScriptSerializer();
 
             //IPS Verbindungsdaten
-            string credentialCache = "http://" + ipsIP + ":3777/api/";
+            string apiUrl = "http://" + ipsIP + ":3777/api/";
             string encodedUserCredentials = ipsUser + ":" + ipsPassword;
             encodedUserCredentials = Convert.ToBase64String(Encoding.Default.GetBytes(encodedUserCredentials));
 
             try
             {
                 //Create a new WebRequest Object to the desired URL.
-                myWebRequest = WebRequest.Create(credentialCache);
+                myWebRequest = WebRequest.Create(apiUrl);
                 myWebRequest.Headers.Add("Authorization", "Basic " + encodedUserCredentials);
                 myWebRequest.Method = "POST";
 
